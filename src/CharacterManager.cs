@@ -1533,6 +1533,9 @@ public class CharacterManager : MonoBehaviour
         if (dialogueText != null)
         {
             // The normal dialogue is cleared directly, because SetDialogue would now return early.
+            // A line still being typed is stopped first, or it would write itself back.
+            if (typewriterCoroutine != null) StopCoroutine(typewriterCoroutine);
+            isTyping = false;
             dialogueText.text = "";
         }
 
@@ -1696,6 +1699,8 @@ public class CharacterManager : MonoBehaviour
 
         if (dialogueText != null)
         {
+            if (typewriterCoroutine != null) StopCoroutine(typewriterCoroutine);
+            isTyping = false;
             dialogueText.text = "";
         }
 
@@ -1849,6 +1854,8 @@ public class CharacterManager : MonoBehaviour
 
         if (dialogueText != null)
         {
+            if (typewriterCoroutine != null) StopCoroutine(typewriterCoroutine);
+            isTyping = false;
             dialogueText.text = "";
         }
 
@@ -2000,6 +2007,8 @@ public class CharacterManager : MonoBehaviour
 
         if (dialogueText != null)
         {
+            if (typewriterCoroutine != null) StopCoroutine(typewriterCoroutine);
+            isTyping = false;
             dialogueText.text = "";
         }
 

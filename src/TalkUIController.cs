@@ -180,7 +180,8 @@ public class TalkUIController : MonoBehaviour
 
     /// <summary>
     /// A null argument keeps the current character and only re-reads its status. Situation buttons
-    /// are refreshed only while that sub-menu is open, so they do not pop up over another menu.
+    /// are refreshed only while that sub-menu is open, and the love button only while the main
+    /// buttons are shown, so they do not pop up over another menu, the auto-return or the lock.
     /// </summary>
     public void RefreshButtonsByStatus(CharacterManager cm)
     {
@@ -189,7 +190,10 @@ public class TalkUIController : MonoBehaviour
             characterManager = cm;
         }
 
-        UpdateLoveButtonVisibility();
+        if (talkButton == null || talkButton.activeSelf)
+        {
+            UpdateLoveButtonVisibility();
+        }
 
         if (isSelectingLovePlay)
         {
