@@ -8,7 +8,7 @@ public class CharacterManager : MonoBehaviour
 {
     // 好感度：0〜maxValue
     [Range(0, 100)]
-    [HeaderAttribute("好感度パラメータ")]
+    [Header("好感度パラメータ")]
     [SerializeField] int affection;
     /// <summary>
     /// The hard ceiling for affection. ChangeAffection clamps to the lower of this and
@@ -30,7 +30,7 @@ public class CharacterManager : MonoBehaviour
 
     // 好奇心：0〜maxValue
     [Range(0, 100)]
-    [HeaderAttribute("好奇心パラメータ")]
+    [Header("好奇心パラメータ")]
     [SerializeField] int curiosity;
     [SerializeField] private int curiosityMax = 100;
     [SerializeField] private int curiosityMin = 0;
