@@ -22,7 +22,7 @@ public class FixedAspectCamera : MonoBehaviour
 
     void UpdateViewport()
     {
-        float windowAspect = (float)Screen.width / (float)Screen.height;
+        float windowAspect = (float)Screen.width / Screen.height;
         // Ratio of window aspect to 16:9, e.g. a 4:3 window gives 1.333/1.778 = 0.75, so the view
         // uses 75% height.
         float scaleHeight = windowAspect / targetAspect;
